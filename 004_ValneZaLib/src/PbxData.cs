@@ -1,0 +1,23 @@
+using System;
+using System.Web;
+using System.Web.Mail;
+using System.Web.UI.WebControls;
+
+namespace ValneZa.Lib
+{
+	//
+	// These are the base classes for PBX drivers
+	//
+
+	[Serializable]
+	public class PbxData
+	{
+		/// <summary>
+		/// Common base for PBX driver data; it is serialisable so derived data can be serialised
+		/// too.
+		/// </summary>
+		public PbxData()
+		{
+		}
+	}
+}
