@@ -523,7 +523,7 @@ namespace ValneZa.Lib
             desKey = new byte[nBlockSize];
 
             if (a == NewcoApplication.Application1 ||
-                a == NewcoApplication.Application2)
+                a == NewcoApplication.Moh)
             {
                 for (int i = 0; i < nBlockSize; i++)
                 {
@@ -552,7 +552,7 @@ namespace ValneZa.Lib
             desIV = new byte[nBlockSize];
 
             if (a == NewcoApplication.Application1 ||
-                a == NewcoApplication.Application2)
+                a == NewcoApplication.Moh)
             {
                 for (int i = 0; i < nBlockSize; i++)
                 {

@@ -1,7 +1,5 @@
 using System;
 using System.Web;
-using System.Web.Mail;
-using System.Web.UI.WebControls;
 
 namespace ValneZa.Lib
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Web;
-using System.Web.Mail;
-using System.Web.UI.WebControls;
 
 namespace ValneZa.Lib
 {

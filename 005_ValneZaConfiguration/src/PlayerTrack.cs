@@ -146,8 +146,8 @@ namespace ValneZa.Configuration {
 				// Tweet tracks last per-tweet duration times count, e.g. 10 * 6 = 60, ignoring the
 				// stored duration.
 				switch((int) this.type) {
-					case (int) Track.Type.Internet_Twitter_Text:
-					case (int) Track.Type.Internet_Twitter_Image:
+					case (int) Track.Type.ControlTwitterFeed:
+					case (int) Track.Type.ControlRSS:
 						return (this.nTweetDuration * this.nTweetCount);
 				}
 
@@ -212,15 +212,15 @@ namespace ValneZa.Configuration {
 				ValneZa.Lib.DayType dtNow = (ValneZa.Lib.DayType) dowNow;
 				for(int i = 0; i < this.dow.Length; i++) {
 					switch(this.dow[i]) {
-						case DayType.ALL:
+						case DayType.EveryDay:
 							return true;
-						case DayType.WEEKDAY:
-							if((dtNow != DayType.SATURDAY) && (dtNow != DayType.SUNDAY)) {
+						case DayType.Weekday:
+							if((dtNow != DayType.Saturday) && (dtNow != DayType.Sunday)) {
 								return true;
 							}
 							break;
-						case DayType.WEEKEND:
-							if((dtNow == DayType.SATURDAY) || (dtNow == DayType.SUNDAY)) {
+						case DayType.Weekend:
+							if((dtNow == DayType.Saturday) || (dtNow == DayType.Sunday)) {
 								return true;
 							}
 							break;

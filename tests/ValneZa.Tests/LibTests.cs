@@ -1,0 +1,40 @@
+using System.Linq;
+using ValneZa.Lib;
+using ValneZa.MediaLib;
+using Xunit;
+
+namespace ValneZa.Tests
+{
+    public class LibTests
+    {
+        public const string ComKey = "ABCDEFGHIJKLMNOPQRSTUVWXYZ012";
+
+        [Fact]
+        public void CryptorDesRoundTripsWithTheCompanyKey()
+        {
+            byte[] abPlain = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
+            Assert.True(Crypt.Cryptor(ComKey, NewcoVersion.Version1, NewcoApplication.Moh, abPlain, out byte[] abCipher, 0, true, Crypt.CryptType.Des));
+            Assert.NotEqual(abPlain, abCipher.Take(abPlain.Length));
+            Assert.True(Crypt.Cryptor(ComKey, NewcoVersion.Version1, NewcoApplication.Moh, abCipher, out byte[] abOut, 0, false, Crypt.CryptType.Des));
+            Assert.Equal(abPlain, abOut.Take(abPlain.Length));
+        }
+
+        [Theory]
+        [InlineData("photo.JPG", Track.Type.Image)]
+        [InlineData("clip.mp4", Track.Type.DirectXVideo)]
+        [InlineData("logo.svg", Track.Type.Vector)]
+        [InlineData("notes.xyz", Track.Type.None)]
+        public void GetTypeFromFileName2ClassifiesByExtension(string sFile, Track.Type type)
+        {
+            Assert.Equal(type, Track.GetTypeFromFileName2(sFile, null));
+        }
+
+        [Fact]
+        public void TruncateCutsWithOrWithoutTheEllipsis()
+        {
+            Assert.Equal("Hello...", Strings.Truncate("Hello World", 5, true));
+            Assert.Equal("Hello", Strings.Truncate("Hello World", 5, false));
+            Assert.Equal("Hi", Strings.Truncate("Hi", 5, true));
+        }
+    }
+}
