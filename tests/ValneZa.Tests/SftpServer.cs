@@ -23,11 +23,11 @@ namespace ValneZa.Tests
             }
         }
 
-        public static string Start(string sUser)
+        public static string Start(string sUser, string sPassword = Password)
         {
             string sHome = Directory.CreateTempSubdirectory(sUser + "-").FullName;
             ProcessStartInfo info = new ProcessStartInfo("bash") { RedirectStandardError = true };
-            foreach (string s in new[] { Path.Combine(RepoRoot, "stubs", "sftp", "start.sh"), sUser, Password, sHome })
+            foreach (string s in new[] { Path.Combine(RepoRoot, "stubs", "sftp", "start.sh"), sUser, sPassword, sHome })
                 info.ArgumentList.Add(s);
             using Process process = Process.Start(info);
             string sError = process.StandardError.ReadToEnd();

@@ -1,6 +1,7 @@
 namespace ValneZa.MediaCustomer
 {
     using System;
+    using System.Diagnostics;
 
     internal class CheckBackup : Check
     {
@@ -18,6 +19,21 @@ namespace ValneZa.MediaCustomer
             // once.
             if (DateTime.UtcNow - this.dtLastBackupUtc < this.tsLastBackup) return;
             this.dtLastBackupUtc = DateTime.UtcNow;
+
+            try
+            {
+                Configuration.Config plaConfig = new Configuration.Config(parent.Log);
+                Configuration.Config.ConfigState configState = plaConfig.BackupConfig(Configuration.Config.ConfigType.Pla);
+                if ((configState != Configuration.Config.ConfigState.BackupDone) &&
+                    (configState != Configuration.Config.ConfigState.BackupNotRequired))
+                {
+                    parent.Log("CheckBackup configState[" + configState.ToString() + "]", EventLogEntryType.Error);
+                }
+            }
+            catch (Exception ex)
+            {
+                parent.Log(ex.ToString(), EventLogEntryType.Error);
+            }
         }
     }
 }

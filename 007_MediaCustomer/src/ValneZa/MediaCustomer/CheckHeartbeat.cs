@@ -62,7 +62,7 @@ namespace ValneZa.MediaCustomer
                 string puredns1 = "";
                 string puredns2 = "";
                 // Both DNS values stay empty strings if the lookup fills nothing in.
-                Lib.Etc.GetDnsAddress(ref puredns1, ref puredns2);
+                Lib.Etc.GetDnsAddress(out puredns1, out puredns2);
 
                 ValneZa.API.Heartbeat hb = new ValneZa.API.Heartbeat();
                 hb.comSerial = parent.ComSerial;

@@ -80,7 +80,7 @@ namespace ValneZa.MediaCustomer
 
                 // Create a backup in case a download has failed.
                 Configuration.Config plaConfig = new Configuration.Config(parent.Log);
-                Configuration.Config.ConfigState configState = plaConfig.BackupConfig(Configuration.Config.ConfigType.Original);
+                Configuration.Config.ConfigState configState = plaConfig.BackupConfig(Configuration.Config.ConfigType.Pla);
 
                 // Compared with the stripped text, which is also what gets cached below.
                 if (sTemp == sPlayerConfig)

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 
 namespace ValneZa.MediaCustomer
 {
@@ -23,8 +25,38 @@ namespace ValneZa.MediaCustomer
             Clean();
         }
 
+        /// <summary>
+        /// Empties the WebView2 cache folder the player hands WebView2. Files and folders in use
+        /// are left for the next clean.
+        /// </summary>
         private void Clean()
         {
+            try
+            {
+                DirectoryInfo dirCache = new DirectoryInfo(Configuration.Config.FullPathWebView2Cache);
+                foreach (FileSystemInfo info in dirCache.GetFileSystemInfos())
+                {
+                    try
+                    {
+                        if (info is DirectoryInfo dir)
+                            dir.Delete(true);
+                        else
+                            info.Delete();
+                    }
+                    catch (IOException)
+                    {
+                        // In use
+                    }
+                    catch (Exception ex)
+                    {
+                        parent.Log("CheckWebView2.Clean [" + info.FullName + "] " + ex.ToString(), EventLogEntryType.Error);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                parent.Log(ex.ToString(), EventLogEntryType.Error);
+            }
         }
     }
 }

@@ -277,11 +277,16 @@ namespace ValneZa.MediaCustomer
                 return sPlaSerial;
             }
         }
-        // URL
+        // URL: the setting VALNEZA_API_HOST, when set, points the service at another host
         public string Host
         {
             get
             {
+                string sSetting = Environment.GetEnvironmentVariable("VALNEZA_API_HOST");
+                if (!String.IsNullOrEmpty(sSetting))
+                {
+                    return sSetting;
+                }
                 return sHost;
             }
         }
