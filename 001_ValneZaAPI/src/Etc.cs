@@ -28,6 +28,9 @@ namespace ValneZa.API
       Weather = 2,
       Business = 3,
       Sport = 4,
+      GradientBlue = 5,
+      GradientOrange = 6,
+      GradientRed = 7,
     }
   }
 }

@@ -30,10 +30,10 @@ namespace MediaPlayer
         /// </summary>
         private System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer ();
         /// <summary>
-        /// Starts as Undefined so the first Start always differs from it and builds the layout,
-        /// because Start maps Undefined to Time.
+        /// Starts as None so the first Start always differs from it and builds the layout,
+        /// because Start maps None to Time.
         /// </summary>
-        private ValneZa.API.Etc.ClockType type = ValneZa.API.Etc.ClockType.Undefined;
+        private ValneZa.API.Etc.ClockType type = ValneZa.API.Etc.ClockType.None;
 
         private Label? labelDow = null;
         private Label? labelDate = null;
@@ -103,8 +103,8 @@ namespace MediaPlayer
             try
             {
                 var ctNew = (ValneZa.API.Etc.ClockType)track.nSubType;
-                // Undefined means a plain time display.
-                if (ctNew == ValneZa.API.Etc.ClockType.Undefined) ctNew = ValneZa.API.Etc.ClockType.Time;
+                // None means a plain time display.
+                if (ctNew == ValneZa.API.Etc.ClockType.None) ctNew = ValneZa.API.Etc.ClockType.Time;
 
                 if (this.type != ctNew)
                 {

@@ -126,7 +126,7 @@ namespace MediaPlayer
                     for (int i = 0; i < asFolderFiles.Length; i++)
                     {
                         Track.Type type = Track.GetTypeFromFileName2 (asFolderFiles [i], App.Log);
-                        if (type != Track.Type.none)
+                        if (type != Track.Type.None)
                         {
                             int nLast = this.asFiles.Length;
                             // Grows the array one slot per match, so the cost is quadratic in the
@@ -161,7 +161,7 @@ namespace MediaPlayer
                 if (this.asFiles == null) return;
                 if (this.asFiles.Length == 0) return;
 
-                if (this.asFiles [position].type == Track.Type.video || this.asFiles [position].type == Track.Type.audio)
+                if (this.asFiles [position].type == Track.Type.DirectXVideo || this.asFiles [position].type == Track.Type.Audio)
                 {
                     if (!this.smartMedia.Ended) return;
                 }
@@ -226,16 +226,16 @@ namespace MediaPlayer
                 MainWindow.OutputType ot = MainWindow.OutputType.None;
                 switch (type)
                 {
-                    case Track.Type.image:
+                    case Track.Type.Image:
                         ot = MainWindow.OutputType.Image;
                         break;
 
-                    case Track.Type.video:
-                    case Track.Type.audio:
+                    case Track.Type.DirectXVideo:
+                    case Track.Type.Audio:
                         ot = MainWindow.OutputType.Media;
                         break;
 
-                    case Track.Type.svg:
+                    case Track.Type.Vector:
                         ot = MainWindow.OutputType.Vector;
                         break;
                 }
@@ -350,7 +350,7 @@ namespace MediaPlayer
         // Used in LoadPlaylist
         private class Media
         {
-            public Track.Type type = Track.Type.none;
+            public Track.Type type = Track.Type.None;
             public string sFile = "";
         } // private class Media
 

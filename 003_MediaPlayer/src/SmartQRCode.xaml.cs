@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Threading.Tasks;
 
-using ValneZa.Tools;
 using ValneZa.Configuration;
 
 using ValneZa.MediaLib;

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using ValneZa.API.Etc;
+using static ValneZa.API.Etc;
 using ValneZa.Configuration;
 using System.Windows.Media.Imaging;
 

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 
 using ValneZa.API;            
 using ValneZa.Configuration;
-using ValneZa.Tools;
 using System.Windows.Interop;
 
 namespace MediaPlayer;

@@ -83,6 +83,7 @@ namespace ValneZa.MediaLib
 			ControlRating = 10035,
 			ControlWorldTime = 10036,
 			ControlReminder = 10037,
+			Play_mp4_qr_smart_mod4 = 10038,
 		}
 
 		public enum DisplayType

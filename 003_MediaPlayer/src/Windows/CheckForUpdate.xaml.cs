@@ -88,7 +88,7 @@ public partial class CheckForUpdate : Window
         try
         {
             string uri = App.RootAPI + "/api/install/GetUpdateAvailable";
-            uri += "?ProductNameType=" + ((int)ValneZa.API.Download.Type.MediaPlayerWindows).ToString();
+            uri += "?ProductNameType=" + ((int)ValneZa.API.Download.Type.DigitalSignage).ToString();
             uri += "&version=" + App.Version;
             var httpClient = new HttpClient { DefaultRequestHeaders = { { "User-Agent", App.UserAgent } } };
 
@@ -207,7 +207,7 @@ public partial class CheckForUpdate : Window
 		try
 		{
 			string url = App.RootAPI + "/api/install/Download";
-			var o = new ValneZa.API.Download() { Version = sVersion, ProductNameType = ValneZa.API.Download.Type.MediaPlayerWindows };
+			var o = new ValneZa.API.Download() { Version = sVersion, ProductNameType = ValneZa.API.Download.Type.DigitalSignage };
 			string post_data = Newtonsoft.Json.JsonConvert.SerializeObject(o);
 
 			WebClient W = new();

@@ -35,7 +35,7 @@ namespace MediaPlayer.Windows
                 {
                     try
                     {
-                        bConfigExists = config.IsTheConfigLegal(Config.ConfigType.LocalFile, false);
+                        bConfigExists = config.IsTheConfigLegal(Config.ConfigType.Pla, false);
                     }
                     catch (Exception err2)
                     {
@@ -107,7 +107,7 @@ namespace MediaPlayer.Windows
                     App.Log("An error occurred saving the configuration", EventLogEntryType.Error);
                     return;
                 }
-                if (!config.IsTheConfigLegal(Config.ConfigType.LocalFile, false))
+                if (!config.IsTheConfigLegal(Config.ConfigType.Pla, false))
                 {
                     textBlockResult.Text = "An error occurred building the configuration";
                     App.Log("An error occurred building the configuration", EventLogEntryType.Error);

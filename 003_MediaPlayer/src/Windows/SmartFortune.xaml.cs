@@ -9,11 +9,9 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Threading;
-using MediaLib;
 using Microsoft.Win32;
 using ValneZa.Configuration;
 using ValneZa.Lib;
-using ValneZa.Player;
 using System.Runtime.CompilerServices;
 
 namespace MediaPlayer.Windows

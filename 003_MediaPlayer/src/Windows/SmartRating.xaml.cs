@@ -35,7 +35,7 @@ namespace MediaPlayer.Windows
 
 		bool bDebug = false;
 
-		Rating.Type type = Rating.Type.Lorenzo;
+		Rating.Type type = Rating.Type.Three;
 
 		Image rating1, rating2, rating3, rating4, rating5;
 
@@ -106,7 +106,7 @@ namespace MediaPlayer.Windows
 					this.Background = new SolidColorBrush(App.ToMediaColor(track.Background));
 					switch (type)
 					{
-						case Rating.Type.Lorenzo:
+						case Rating.Type.Three:
 							{
 								uniformGrid.Columns = 3;
 								uniformGrid.Rows = 1;
@@ -118,7 +118,7 @@ namespace MediaPlayer.Windows
 								rating5 = LoadImage(1, "rating1of5.png");
 							}
 							break;
-						case Rating.Type.Rossella:
+						case Rating.Type.Five:
 							{
 								uniformGrid.Columns = 5;
 								uniformGrid.Rows = 1;

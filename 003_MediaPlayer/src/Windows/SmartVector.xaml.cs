@@ -7,9 +7,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 
 using ValneZa.Configuration;
-using ValneZa.Helpers;
 using ValneZa.MediaLib;
-using ValneZa.Resolution;
 
 using SVGImage.SVG;
 

@@ -503,7 +503,7 @@ namespace MediaPlayer.Windows
 				return;
 			}
 
-			if (background == ValneZa.Configuration.PlayerTrack.BackgroundMode.Black)
+			if (background == ValneZa.Configuration.PlayerTrack.BackgroundMode.None)
 			{
 				App.SetFullscreenBackgroundBrush(Brushes.Black);
 				return;

@@ -267,7 +267,7 @@ namespace MediaPlayer.Windows
             }
 
             // Elements are found by name, so a forecast with more days than the layout built (3,
-            // or 5 for Weekly) just skips the extra days, and one with fewer leaves the later
+            // or 5 for FiveDay) just skips the extra days, and one with fewer leaves the later
             // boxes unchanged.
             for (int i = 0; i < d.forecast.Forecast.Length; i++)
             {
@@ -429,7 +429,7 @@ namespace MediaPlayer.Windows
       if (canvas.FindName("labelnameviewbox") != null) { canvas.UnregisterName("labelnameviewbox"); }
 
       int n = 3;
-      if (type == ValneZa.API.Weather.WeatherType.Weekly)
+      if (type == ValneZa.API.Weather.WeatherType.FiveDay)
       {
         n = 5;
       }
@@ -438,7 +438,7 @@ namespace MediaPlayer.Windows
       if (canvas.FindName("name") != null) { canvas.UnregisterName("name"); }
       if (canvas.FindName("nameviewbox") != null) { canvas.UnregisterName("nameviewbox"); }
       // Names are removed only up to the current day count. Stale "3" and "4" entries from an
-      // earlier Weekly layout are skipped when the layout is rebuilt at 3 days.
+      // earlier FiveDay layout are skipped when the layout is rebuilt at 3 days.
       for (int i = 0; i < n; i++)
       {
         if (canvas.FindName("rc" + i.ToString()) != null) { canvas.UnregisterName("rc" + i.ToString()); }
@@ -469,7 +469,7 @@ namespace MediaPlayer.Windows
     private void LayoutLandscape()
     {
       int n = 3;
-      if (type == ValneZa.API.Weather.WeatherType.Weekly)
+      if (type == ValneZa.API.Weather.WeatherType.FiveDay)
       {
         n = 5;
       }
@@ -551,7 +551,7 @@ namespace MediaPlayer.Windows
     private void LayoutPortrait()
     {
       int n = 3;
-      if (type == ValneZa.API.Weather.WeatherType.Weekly)
+      if (type == ValneZa.API.Weather.WeatherType.FiveDay)
       {
         n = 5;
       }
@@ -702,7 +702,7 @@ namespace MediaPlayer.Windows
 
     private void SetBackground()
     {
-      if (background == PlayerTrack.BackgroundMode.Black)
+      if (background == PlayerTrack.BackgroundMode.None)
       {
         App.SetFullscreenBackgroundBrush(System.Windows.Media.Brushes.Black);
       } 

@@ -17,7 +17,6 @@ using System.Drawing.Imaging;
 using System.Diagnostics;
 using WpfAnimatedGif;
 
-using static MediaPlayer.Library;
 
 namespace MediaPlayer.Windows
 {

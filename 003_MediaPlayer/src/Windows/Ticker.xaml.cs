@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using ValneZa.Configuration;
-using Utility.Loader;
-using ValneZa.LibII;
 using System.Linq;
 using System.Diagnostics;
 using static MediaPlayer.App;

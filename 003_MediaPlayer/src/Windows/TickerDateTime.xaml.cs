@@ -5,11 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using MediaPlayer;
-using ValneZa.Windows;
-using ValneZa.Web;
 using ValneZa.Configuration;
 using System.Diagnostics;
-using static ValneZa.Windows.ImageCtrl;
 using static MediaPlayer.App;
 
 namespace MediaPlayer.Windows

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using MediaPlayer;
-using ValneZa.Windows;
-using ValneZa.Web;
 using ValneZa.Configuration;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;

@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 
+using ValneZa.Lib;
 using ValneZa.MediaLib;
 using MediaPlayer;
 using WpfAnimatedGif;
