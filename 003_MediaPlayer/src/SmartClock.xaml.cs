@@ -72,8 +72,7 @@ namespace MediaPlayer
 
         /// <summary>
         /// Drops the labels and unhooks the tick so an unloaded clock holds no timer reference and
-        /// stops updating. A later Start restarts the timer without re-adding the handler, so the
-        /// clock stays blank after that.
+        /// stops updating. A later Start lays the labels out again and hooks the tick again.
         /// </summary>
         public void SmartClock_Unloaded (object sender, RoutedEventArgs e)
         {
@@ -84,6 +83,7 @@ namespace MediaPlayer
                 this.labelDate = null;
                 this.labelDow = null;
                 this.labelTime = null;
+                this.type = ValneZa.API.Etc.ClockType.None;
 
                 timer.Stop ();
                 timer.Tick -= Timer_Tick;
@@ -115,6 +115,8 @@ namespace MediaPlayer
                 // Fills the labels at once, so the first frame is not blank while waiting a second
                 // for the first tick.
                 Update ();
+                timer.Tick -= Timer_Tick;
+                timer.Tick += Timer_Tick;
                 timer.Start ();
 
                 App.SetFullscreenBackgroundMedia ("gradient-2.jpg");

@@ -69,8 +69,8 @@ namespace MediaPlayer
 
                 LoadPlaylist (track);
 
-                // Duration is taken as milliseconds: 5000 becomes 5,000,000 µs, which is 5 s.
-                timer.Interval = TimeSpan.FromMicroseconds (track.Duration * 1000);
+                // Duration is in seconds.
+                timer.Interval = TimeSpan.FromSeconds (track.Duration);
                 timer.Start ();
                 PlayTrackType2 ();
 

@@ -109,9 +109,9 @@ namespace ValneZa.Lib
 							ms.Position = 0;
 
 							DeflateStream deflater = new DeflateStream(ms, CompressionMode.Decompress);
-							// A single Read is expected to return the whole block; a short read
-							// leaves bOK false even though abOut is allocated.
-							if ((deflater != null) && (deflater.Read(abOut, 0, iUncompressedSize) == iUncompressedSize))
+							// Read returns part of the data per call, so reading goes on until
+							// the array is full.
+							if ((deflater != null) && (ReadAllBytesFromStream(deflater, abOut) == iUncompressedSize))
 								bOK = true;
 						}
 					}

@@ -1256,11 +1256,10 @@ namespace ValneZa.Configuration
 
                         for (int kk = 1; kk <= nTrackCount; kk++)
                         {
-                            // ParseOneTrack queries the main document, not docT. The
-                            // "//OnDemandMedia//TrackN" paths therefore find the first such track
-                            // anywhere in the file, not necessarily the one inside this entry.
+                            // The track is read from docT, so "//OnDemandMedia//TrackN" is the
+                            // one inside this entry.
                             string sTrackNode = "//OnDemandMedia//Track" + kk.ToString();
-                            PlayerTrack track = ParseOneTrack(sTrackNode);
+                            PlayerTrack track = ParseOneTrack(sTrackNode, docT);
                             if (track != null)
                             {
                                 int nLengthT = onDemands[nLength].tracks.Length;
@@ -1280,10 +1279,12 @@ namespace ValneZa.Configuration
         }
 
         //*****************************************************************************
-        private PlayerTrack ParseOneTrack(string sTrackNode)
+        private PlayerTrack ParseOneTrack(string sTrackNode, XmlNode docFrom = null)
         {
             try
             {
+                // The track is read from docFrom when given, else from the main document.
+                XmlNode doc = docFrom ?? this.doc;
                 int nValue = 0;
 
                 XmlNode nodeT;
@@ -1583,6 +1584,24 @@ namespace ValneZa.Configuration
                         }
                     }
                     object_.SetSmartWorldClock(sName1, sName2, sName3, sName4, sName5, sServerPath1, sServerPath2, sServerPath3, sServerPath4, sServerPath5, bWeather);
+                }
+                // Reminder tracks carry Reminder1, Reminder2, ... each with an optional
+                // ReminderType1, ReminderType2, ... (PlayerReminder.Type as a number).
+                if ((object_ != null) && (nType == Track.Type.ControlReminder))
+                {
+                    object_.reminders = new PlayerReminder[0];
+                    for (int ii = 1; (nodeT = doc.SelectSingleNode(sTrackNode + "//Reminder" + ii.ToString())) != null; ii++)
+                    {
+                        PlayerReminder reminder = new PlayerReminder();
+                        reminder.sReminder = nodeT.InnerText;
+                        nodeT = doc.SelectSingleNode(sTrackNode + "//ReminderType" + ii.ToString());
+                        if ((nodeT != null) && Int32.TryParse(nodeT.InnerXml, out nValue))
+                        {
+                            reminder.type = (PlayerReminder.Type)nValue;
+                        }
+                        Array.Resize<PlayerReminder>(ref object_.reminders, ii);
+                        object_.reminders[ii - 1] = reminder;
+                    }
                 }
                 string sLanguage = "";
                 nodeT = doc.SelectSingleNode(sTrackNode + "//Language");

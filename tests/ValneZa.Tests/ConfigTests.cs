@@ -66,6 +66,34 @@ namespace ValneZa.Tests
         }
 
         [Fact]
+        public void EachOnDemandListKeepsItsOwnTracks()
+        {
+            Config cfg = new Config(null);
+            Assert.True(cfg.LoadXml("<configuration><Pla1><OnDemand>" +
+                "<Demand1><OnDemandMedia><Name>Lobby</Name><TrackCount>1</TrackCount><Track1><Id>11</Id><Type>5</Type></Track1></OnDemandMedia></Demand1>" +
+                "<Demand2><OnDemandMedia><TrackCount>2</TrackCount><Track1><Id>21</Id><Type>5</Type></Track1><Track2><Id>22</Id><Type>7</Type></Track2></OnDemandMedia></Demand2>" +
+                "</OnDemand></Pla1></configuration>"));
+            PlayerOnDemand[] lists = cfg.PlayerOnDemands();
+            Assert.Equal(new[] { "Lobby", "Demand 1" }, lists.Select(l => l.sName));
+            Assert.Equal(new[] { 11 }, lists[0].tracks.Select(t => t.nId));
+            Assert.Equal(new[] { 21, 22 }, lists[1].tracks.Select(t => t.nId));
+        }
+
+        [Fact]
+        public void AReminderTrackCarriesItsReminders()
+        {
+            Config cfg = new Config(null);
+            Assert.True(cfg.LoadXml("<configuration><Pla1><AlbumCount>1</AlbumCount><Album1><WindowCount>1</WindowCount><Window1><TrackCount>2</TrackCount>" +
+                "<Track1><Id>1</Id><Type>10037</Type><Reminder1>Team lunch &amp; talk</Reminder1><Reminder2>Sam's birthday</Reminder2><ReminderType2>1</ReminderType2></Track1>" +
+                "<Track2><Id>2</Id><Type>5</Type><Media>a.moh</Media></Track2>" +
+                "</Window1></Album1></Pla1></configuration>"));
+            PlayerTrack[] tracks = cfg.PlayerTracks();
+            Assert.Equal(new[] { "Team lunch & talk", "Sam's birthday" }, tracks[0].reminders.Select(r => r.sReminder));
+            Assert.Equal(new[] { PlayerReminder.Type.None, PlayerReminder.Type.Birthday }, tracks[0].reminders.Select(r => r.type));
+            Assert.Null(tracks[1].reminders);
+        }
+
+        [Fact]
         public void IsTheConfigLegalNeedsTheKeyAndForAPlayerItsName()
         {
             using WorkingFolder folder = new WorkingFolder();

@@ -19,6 +19,17 @@ namespace ValneZa.Tests
             Assert.Equal(abPlain, abOut.Take(abPlain.Length));
         }
 
+        [Fact]
+        public void CompressRoundTripsAPayloadOfSomeHundredKilobytes()
+        {
+            System.Random random = new System.Random(7);
+            byte[] abPlain = Enumerable.Range(0, 400_000).Select(i => (byte)random.Next(32, 48)).ToArray();
+            Assert.True(Compress.Compressor(abPlain, out byte[] abPacked, true, Compress.CompressType.Deflate));
+            Assert.True(abPacked.Length < abPlain.Length);
+            Assert.True(Compress.Compressor(abPacked, out byte[] abOut, false, Compress.CompressType.Deflate));
+            Assert.Equal(abPlain, abOut);
+        }
+
         [Theory]
         [InlineData("photo.JPG", Track.Type.Image)]
         [InlineData("clip.mp4", Track.Type.DirectXVideo)]

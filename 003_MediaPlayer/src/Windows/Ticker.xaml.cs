@@ -102,6 +102,11 @@ namespace MediaPlayer.Windows
             try
             {
                 UpdateFeed();
+                // Renewed feeds show at once; unchanged text keeps scrolling undisturbed.
+                if (tbmarquee.Text != sMedia)
+                {
+                    Recalc();
+                }
             }
             catch (Exception ex)
             {
@@ -165,8 +170,8 @@ namespace MediaPlayer.Windows
                                 AppendToMedia(provider);
                             }
                             string? title = item.Title;
-                            // Only sMedia is rebuilt here; the visible text changes at the next
-                            // Recalc, which runs on Start and on size changes.
+                            // Only sMedia is rebuilt here; Recalc shows it, on Start, on size
+                            // changes and on the timer when the text changed.
                             AppendToMedia(title);
                         }
                     }
