@@ -163,7 +163,8 @@ namespace MediaPlayer
                         TickerForeground = ToMediaColor(config.TickerForeColor);
                         TickerBackground = ToMediaColor(config.TickerBackColor);
                         // The config holds a fraction (0.5) or a percent ("30%").
-                        TickerOpacity = config.TickerOpacity <= 1 ? config.TickerOpacity * 100 : config.TickerOpacity;
+                        double dOpacity = config.TickerOpacity;
+                        TickerOpacity = dOpacity <= 1 ? dOpacity * 100 : dOpacity;
 
                         tracks = config.PlayerTracks() ?? new PlayerTrack[0];
                         onOff = config.PlayerOnOffTimes();
