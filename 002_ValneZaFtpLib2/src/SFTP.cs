@@ -764,9 +764,10 @@ namespace ValneZa.FtpLib2
                                                         fileDest);
                                                 else
                                                     oSFTP.DownloadFile(aFileGet[n].sRemoteFilename, fileDest);
-                                                // nTransferred is updated only when DownloadFile
-                                                // returns normally.
+                                                // nTransferred and bTransferred are updated only
+                                                // when DownloadFile returns normally.
                                                 aFileGet[n].nTransferred = fileDest.Length;
+                                                aFileGet[n].bTransferred = true;
                                             }
                                             catch (Exception ex)
                                             {
@@ -777,12 +778,6 @@ namespace ValneZa.FtpLib2
                                             fileDest.Close();
                                             fileDest.Dispose();
                                             fileDest = null;
-                                            // This is set after the stream is closed whether or
-                                            // not the download above succeeded. A true value
-                                            // therefore means only that the local file was opened
-                                            // and closed, and callers should check nTransferred
-                                            // for the outcome.
-                                            aFileGet[n].bTransferred = true;
                                         }
                                     }
                                     catch (Exception ex)

@@ -33,9 +33,7 @@ namespace ValneZa.Lib
                 if (oNumber.ToString() != "")
                 {
                     string p = CleanPhoneNumber(oNumber.ToString());
-                    // A non-null but empty area skips both branches, so the number is dropped and
-                    // only the result so far, which is empty, is returned.
-                    if (oArea != null)
+                    if (oArea != null && oArea.ToString() != "")
                     {
                         if (oArea.ToString() != "")
                         {
@@ -292,13 +290,11 @@ namespace ValneZa.Lib
                             // if it's IPv4 and we don't already have a DNS element then add it 
                             if(ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                             {
-                                // Each later IPv4 DNS entry overwrites sDNS2, so sDNS2 holds the
-                                // last one found, not the second.
                                 if(sDNS1 == "")
                                 {
                                     sDNS1 = ip.ToString();
                                 }
-                                else
+                                else if(sDNS2 == "")
                                 {
                                     sDNS2 = ip.ToString();
                                 }
@@ -724,9 +720,7 @@ namespace ValneZa.Lib
         public static int GetSecondsToHour()
         {
             DateTime dt     = DateTime.Now;
-            // The formula counts a full minute for second 0, e.g. 10:59:00 gives (60-59)*60 +
-            // (60-0) = 120 s; the result is up to 60 s longer than the true gap.
-            int nSeconds    = (60 - dt.Minute) * 60 + (60 - dt.Second);
+            int nSeconds    = (60 - dt.Minute) * 60 - dt.Second;
             return nSeconds;
         }
 

@@ -68,8 +68,8 @@ namespace ValneZa.Lib
 
 				case Type.Version2:
 					if (!IsDateTimeValid()) {return false;}
-					if (nSe < 0) {return false;}
-					if (nSe > 9999) {return false;}
+					if (nSq < 0) {return false;}
+					if (nSq > 9999) {return false;}
 					return true;
 
 				case Type.Version1Empty:

@@ -113,7 +113,7 @@ namespace ValneZa.Lib
 				string all = sr.ReadToEnd();
 				all = all.Trim(new char[]{' ','\r','\n'});
 				// The reply is parsed only when the "UTC(NIST)" marker sits at column 37;
-				// otherwise dt remains MinValue and sAddress stays empty.
+				// otherwise dt remains MinValue, sAddress stays empty and false is returned.
 				if(all.IndexOf("UTC(NIST)") == 37)
 				{
 					int mjd = Int32.Parse(all.Substring(0,5));	// Modified Julian Date since 1858-11-17
@@ -146,9 +146,8 @@ namespace ValneZa.Lib
 					s.Close();
 
 					sAddress= sName;
+					return true;
 				}
-
-				return true;
 			}
 			catch(Exception)
 			{

@@ -409,9 +409,6 @@ namespace ValneZa.Configuration
                     {
                         return OnOffType.None;
                     }
-                    // The on/off type is read only when a ticker is configured. Without a Ticker
-                    // node the result is None, whatever the type attribute says.
-                    if (Ticker)
                     {
                         // The type is held as an attribute of the OnOffTimes element. The integer
                         // is cast without a range check, so a value outside 0..6 becomes an
@@ -578,12 +575,12 @@ namespace ValneZa.Configuration
                 }
 
                 // With bAddIt true, a missing or unparsable value is written back as
-                // DateTime.MinValue in the fixed "yyyy-MM-dd HH:mm:ss.fff" format. A present but
-                // unparsable node still gets a second node appended beside it.
+                // DateTime.MinValue in the fixed "yyyy-MM-dd HH:mm:ss.fff" format, into the
+                // node that is there or into one appended when there is none.
                 if (!bAddIt) return DateTime.MinValue;
 
                 DateTime dtAdded = DateTime.MinValue;
-                node = AppendNode(sSection, sEntry);
+                if (node == null) node = AppendNode(sSection, sEntry);
                 if (node != null)
                 {
                     // SetDateTime writes the same fixed format. DateTime.TryParse reads it back
@@ -1025,10 +1022,9 @@ namespace ValneZa.Configuration
                             {
                                 string sFile = items[0];
                                 string sName = System.IO.Path.GetFileNameWithoutExtension(sFile);
-                                // Names whose base name ends in "th" are left out as thumbnails.
-                                // For example, "clip_th.jpg" is skipped, but so is any media file
-                                // whose name happens to end in those letters.
-                                if (!sName.EndsWith("th"))      //thumbnail
+                                // Names whose base name ends in "-th" or "_th" are left out as
+                                // thumbnails, for example "clip_th.jpg".
+                                if (!sName.EndsWith("-th") && !sName.EndsWith("_th"))      //thumbnail
                                 {
                                     DateTime dt = DateTime.MinValue;
                                     // An unparsable date leaves DateTime.MinValue and a missing or

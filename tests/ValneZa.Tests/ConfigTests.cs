@@ -94,6 +94,38 @@ namespace ValneZa.Tests
         }
 
         [Fact]
+        public void PlayerFilesLeaveOutOnlyThumbnails()
+        {
+            Config cfg = new Config(null);
+            Assert.True(cfg.LoadXml("<configuration><Pla1><FilesUsed><FileCount>3</FileCount>" +
+                "<File1>always.moh,2026-01-02,1</File1><File2>month.moh,2026-01-02,2</File2><File3>always-th.moh,2026-01-02,3</File3>" +
+                "</FilesUsed></Pla1></configuration>"));
+            Assert.Equal(new[] { "always.moh", "month.moh" }, cfg.PlayerFiles().Select(f => f.sFile));
+        }
+
+        [Fact]
+        public void ABadStoredDateIsRewrittenInItsOwnNode()
+        {
+            using WorkingFolder folder = new WorkingFolder();
+            Config cfg = new Config(null);
+            Assert.True(cfg.LoadXml("<configuration><UpdateSet><LastHeartbeat>not a date</LastHeartbeat></UpdateSet></configuration>"));
+            for (int n = 0; n < 3; n++)
+            {
+                Assert.Equal(DateTime.MinValue, cfg.Heartbeat);
+            }
+            cfg.Save();
+            Assert.Single(System.Xml.Linq.XDocument.Load("valneza.config").Descendants("LastHeartbeat"));
+        }
+
+        [Fact]
+        public void OnOffTypeIsReadWithoutATicker()
+        {
+            Config cfg = new Config(null);
+            Assert.True(cfg.LoadXml("<configuration><Pla1><OnOffTimes type=\"1\"></OnOffTimes></Pla1></configuration>"));
+            Assert.Equal(Config.OnOffType.ScreenSaver, cfg.PlayerOnOffType);
+        }
+
+        [Fact]
         public void IsTheConfigLegalNeedsTheKeyAndForAPlayerItsName()
         {
             using WorkingFolder folder = new WorkingFolder();

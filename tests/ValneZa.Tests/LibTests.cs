@@ -41,6 +41,25 @@ namespace ValneZa.Tests
         }
 
         [Fact]
+        public void PhoneNumberAndSecondsToTheHourAreRight()
+        {
+            Assert.Equal("98765432", Etc.PbuPhoneNumber("", "98765432"));
+            Assert.Equal("(02) 9876 5432", Etc.PbuPhoneNumber("02", "98765432"));
+
+            System.DateTime dtBefore = System.DateTime.Now;
+            int nSeconds = Etc.GetSecondsToHour();
+            System.DateTime dtAfter = System.DateTime.Now;
+            Assert.Contains(nSeconds, new[] { dtBefore, dtAfter }.Select(dt => 3600 - dt.Minute * 60 - dt.Second));
+        }
+
+        [Fact]
+        public void SmdrHeaderVersion2ChecksTheSequence()
+        {
+            Assert.Equal(SmdrHeader.Type.Version2, new SmdrHeader("202612131015301230042 data").HeaderType);
+            Assert.Equal(SmdrHeader.Type.Unknown, new SmdrHeader("20261213101530123-042 data").HeaderType);
+        }
+
+        [Fact]
         public void TruncateCutsWithOrWithoutTheEllipsis()
         {
             Assert.Equal("Hello...", Strings.Truncate("Hello World", 5, true));

@@ -80,6 +80,17 @@ namespace ValneZa.Tests
         }
 
         [Fact]
+        public void GetForARoutedCompanyMarksOnlyTheFetchedFiles()
+        {
+            Remote("a.moh", "aaa", 0);
+            FileGet[] files = new[] { "a.moh", "missing.moh" }
+                .Select(s => new FileGet { sRemoteFilename = s, sLocalFilename = Path.Combine(sLocal, s) }).ToArray();
+            SFTP.Get(18, 0, "127.0.0.1", User, SftpServer.Password, null, "", files);
+            Assert.Equal(new[] { true, false }, files.Select(f => f.bTransferred));
+            Assert.Equal(3, files[0].nTransferred);
+        }
+
+        [Fact]
         public void PutUploadsAndDeleteRemovesByListAndByAge()
         {
             string sUpload = Path.Combine(sLocal, "up.txt");
