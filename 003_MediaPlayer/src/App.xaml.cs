@@ -320,6 +320,8 @@ namespace MediaPlayer
                         dHi = dSize;
                 }
                 textBlock.FontSize = dLo;
+                // The text wraps at the width it was measured at.
+                textBlock.MaxWidth = cx * fScale;
             }
             catch (Exception ex)
             {

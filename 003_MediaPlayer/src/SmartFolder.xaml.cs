@@ -88,6 +88,10 @@ namespace MediaPlayer
             try
             {
                 timer.Stop ();
+                // What the folder shows stops with it, so no sound plays on under the next track.
+                this.smartImage.Stop ();
+                this.smartMedia.Stop ();
+                this.smartVector.Stop ();
                 this.Dispatcher.Invoke (() =>
                 {
                     this.Visibility = Visibility.Hidden;

@@ -35,7 +35,7 @@ namespace MediaPlayer.Windows
 
 		bool bDebug = false;
 
-		Rating.Type type = Rating.Type.Three;
+		Rating.Type type = Rating.Type.None;
 
 		Image rating1, rating2, rating3, rating4, rating5;
 

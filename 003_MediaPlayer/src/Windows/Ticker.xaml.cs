@@ -88,6 +88,8 @@ namespace MediaPlayer.Windows
             {
                 // Stop timer
                 timer.Stop();
+                // The next Start loads the text and feeds again, from the reloaded settings.
+                dtFeedUtc = DateTime.MinValue;
 
                 Visibility = Visibility.Collapsed;
             }
@@ -115,9 +117,9 @@ namespace MediaPlayer.Windows
         }
         private void UpdateFeed()
         {
-            // Renewal is throttled by tsRssFeedRenewal, so a timer tick or a restart within that
-            // span leaves the text unchanged; dtFeedUtc starts at MinValue so the first call
-            // always loads.
+            // Renewal is throttled by tsRssFeedRenewal, so a timer tick within that span leaves
+            // the text unchanged; dtFeedUtc starts at MinValue, and Stop sets it back, so the
+            // first call after a Start always loads.
             if ((DateTime.UtcNow - dtFeedUtc) < tsRssFeedRenewal)
             {
                 return;

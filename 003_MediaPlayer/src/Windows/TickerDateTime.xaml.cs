@@ -38,6 +38,10 @@ namespace MediaPlayer.Windows
                 // The configured format is read on every Start, so a changed TickerDateTimeFormat
                 // applies after a restart.
                 sFormat = TickerDateTimeFormat;
+                // Same configured colours as the scrolling ticker; TickerOpacity is a percentage.
+                tbmarquee.Foreground = new SolidColorBrush(TickerForeground);
+                grid.Background = new SolidColorBrush(Color.FromArgb((byte)(255.0 * TickerOpacity / 100.0),
+                    TickerBackground.R, TickerBackground.G, TickerBackground.B));
                 Recalc();
                 Update();
                 timer.Start();
