@@ -35,26 +35,23 @@ namespace ValneZa.Lib
                     string p = CleanPhoneNumber(oNumber.ToString());
                     if (oArea != null && oArea.ToString() != "")
                     {
-                        if (oArea.ToString() != "")
+                        if (p.Length > 4)
                         {
-                            if (p.Length > 4)
+                            short sSplit = 4;
+                            // The split is 3 when the raw area has 3 characters or the raw
+                            // number has 7, and 4 otherwise; numbers of 4 or fewer digits stay
+                            // unsplit.
+                            if (oArea.ToString().Length == 3 || oNumber.ToString().Length == 7)
                             {
-                                short sSplit = 4;
-                                // The split is 3 when the raw area has 3 characters or the raw
-                                // number has 7, and 4 otherwise; numbers of 4 or fewer digits stay
-                                // unsplit.
-                                if (oArea.ToString().Length == 3 || oNumber.ToString().Length == 7)
-                                {
-                                    sSplit = 3;
-                                }
-                                s += p.Substring(0, sSplit);
-                                s += " ";
-                                s += p.Substring(sSplit, p.Length - sSplit);
+                                sSplit = 3;
                             }
-                            else
-                            {
-                                s += p;
-                            }
+                            s += p.Substring(0, sSplit);
+                            s += " ";
+                            s += p.Substring(sSplit, p.Length - sSplit);
+                        }
+                        else
+                        {
+                            s += p;
                         }
                     }
                     else

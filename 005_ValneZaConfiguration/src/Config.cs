@@ -409,18 +409,16 @@ namespace ValneZa.Configuration
                     {
                         return OnOffType.None;
                     }
+                    // The type is held as an attribute of the OnOffTimes element. The integer
+                    // is cast without a range check, so a value outside 0..6 becomes an
+                    // unnamed OnOffType.
+                    string value = GetString("Pla1", "OnOffTimes", "type");
+                    if (!string.IsNullOrEmpty(value))
                     {
-                        // The type is held as an attribute of the OnOffTimes element. The integer
-                        // is cast without a range check, so a value outside 0..6 becomes an
-                        // unnamed OnOffType.
-                        string value = GetString("Pla1", "OnOffTimes", "type");
-                        if (!string.IsNullOrEmpty(value))
+                        int nValue = 0;
+                        if (int.TryParse(value, out nValue))
                         {
-                            int nValue = 0;
-                            if (int.TryParse(value, out nValue))
-                            {
-                                return (OnOffType)nValue;
-                            }
+                            return (OnOffType)nValue;
                         }
                     }
                 }
