@@ -64,7 +64,7 @@ namespace ValneZa.Lib
                     // read that ends early is trimmed to the bytes read, and reading past the end
                     // gives an empty array.
                     bytes = new byte[nCount];
-                    System.IO.FileStream fsIn = System.IO.File.OpenRead(sPath);
+                    using System.IO.FileStream fsIn = System.IO.File.OpenRead(sPath);
                     fsIn.Seek(nOffset, SeekOrigin.Begin);
                     // Only one Read call is made, so a stream returning fewer bytes than asked is
                     // treated as end of file.

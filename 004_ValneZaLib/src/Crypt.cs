@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text;
 using System.Diagnostics;
 
 namespace ValneZa.Lib
@@ -134,7 +135,7 @@ namespace ValneZa.Lib
                     case CryptType.DesBlock:
                         bRet = DesBlock(sComKey, v, a, abIn, out abOut, nEnum, bEncrypt, arrayKey);
                         break;
-                    default:
+                    case CryptType.None:
                         abOut = new byte[abIn.Length];
                         if (abOut != null)
                         {
@@ -440,6 +441,8 @@ namespace ValneZa.Lib
                 DES desCryptoService = new DESCryptoServiceProvider();
                 if (desCryptoService != null)
                 {
+                    // 블럭 단위로만 변환하므로 패딩이 없어야 복호화가 마지막 블럭을 남기지 않는다.
+                    desCryptoService.Padding = PaddingMode.None;
                     int nBlockSize = desCryptoService.BlockSize / 8;
                     int nInSize = abIn.Length;
                     if (nInSize % nBlockSize != 0)
@@ -644,16 +647,13 @@ namespace ValneZa.Lib
                             }
                             else
                             {
-                                for (int i = 0; i < tempBytes2.Length; i++)
+                                // 복호화 결과 뒤에 붙은 0 패딩만 뺀다.
+                                int nLength = tempBytes2.Length;
+                                while (nLength > 0 && tempBytes2[nLength - 1] == 0)
                                 {
-                                    if (tempBytes2[i] >= 13 &&
-                                        tempBytes2[i] <= 127
-                                       )
-                                    {
-                                        binOut.Write((char)tempBytes2[i]);
-
-                                    }
+                                    nLength--;
                                 }
+                                binOut.Write(tempBytes2, 0, nLength);
                             }
                             binOut.Close();
                             binOut = null;
@@ -806,7 +806,7 @@ namespace ValneZa.Lib
                 return "";
             }
 
-            byte[] abIn = TextToByteArray(sIn);
+            byte[] abIn = Encoding.UTF8.GetBytes(sIn);
             byte[] abOut = null;
             bool bOk = Cryptor(sSimpleKey, NewcoVersion.Version1, NewcoApplication.Application1, abIn, out abOut, 0, true, CryptType.Des);
             string sRet = "";
@@ -838,7 +838,7 @@ namespace ValneZa.Lib
 
             if (bOk)
             {
-                sRet = ByteArrayToText(abOut);
+                sRet = Encoding.UTF8.GetString(abOut).TrimEnd('\0');
             }
 
             return sRet;

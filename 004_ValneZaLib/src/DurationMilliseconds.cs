@@ -1,8 +1,7 @@
 namespace ValneZa.Lib
 {
     /// <summary>
-    /// Millisecond durations fit in an int; OneDay is 86,400,000. TwoMinutesThirtySeconds is
-    /// 120,030, only 30 ms above two minutes.
+    /// Millisecond durations fit in an int; OneDay is 86,400,000.
     /// </summary>
     public enum DurationMilliseconds
     {
@@ -12,7 +11,7 @@ namespace ValneZa.Lib
         ThirtySeconds               = 30000,
         OneMinute                   = 60000,
         TwoMinutes                  = 120000,
-        TwoMinutesThirtySeconds     = 120030,
+        TwoMinutesThirtySeconds     = 150000,
         ThreeMinutes                = 180000,
         FourMinutes                 = 240000,
         FiveMinutes                 = 300000,

@@ -46,9 +46,9 @@ namespace ValneZa.Lib
                 }
                 try
                 {
-                    // The source is set from the process command line with quotes removed; if that
+                    // The source is the name of the running program, without its arguments; if that
                     // path cannot be parsed the fixed fallback name is used instead.
-                    eventLog.Source = System.IO.Path.GetFileNameWithoutExtension(Environment.CommandLine.Replace("\"", ""));
+                    eventLog.Source = System.IO.Path.GetFileNameWithoutExtension(Environment.GetCommandLineArgs()[0]);
                 }
                 catch (Exception)
                 {

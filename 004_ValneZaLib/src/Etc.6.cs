@@ -77,13 +77,11 @@ namespace ValneZa.Lib
         public static string OneLineAddress(string sAddress1, string sAddress2, string sSuburb, string sState, string sPostcode, string sCountry)
         {
             StringBuilder sb = new StringBuilder(512);
-            // The fields are compared with "" only, so a null field is treated as present and
-            // appended as nothing, which can leave stray separators.
-            if (sAddress1 != "")
+            if (!string.IsNullOrEmpty(sAddress1))
             {
                 sb.Append(sAddress1);
             }
-            if (sAddress2 != "")
+            if (!string.IsNullOrEmpty(sAddress2))
             {
                 if (sb.Length != 0)
                 {
@@ -95,12 +93,12 @@ namespace ValneZa.Lib
             // Springfield NSW 2000, Australia".
             if (sb.Length != 0)
             {
-                if (sSuburb != "" || sState != "" || sPostcode != "")
+                if (!string.IsNullOrEmpty(sSuburb) || !string.IsNullOrEmpty(sState) || !string.IsNullOrEmpty(sPostcode))
                 {
                     sb.Append(",");
                 }
             }
-            if (sSuburb != "")
+            if (!string.IsNullOrEmpty(sSuburb))
             {
                 if (sb.Length != 0)
                 {
@@ -108,7 +106,7 @@ namespace ValneZa.Lib
                 }
                 sb.Append(sSuburb);
             }
-            if (sState != "")
+            if (!string.IsNullOrEmpty(sState))
             {
                 if (sb.Length != 0)
                 {
@@ -116,7 +114,7 @@ namespace ValneZa.Lib
                 }
                 sb.Append(sState);
             }
-            if (sPostcode != "")
+            if (!string.IsNullOrEmpty(sPostcode))
             {
                 if (sb.Length != 0)
                 {
@@ -124,7 +122,7 @@ namespace ValneZa.Lib
                 }
                 sb.Append(sPostcode);
             }
-            if (sCountry != "")
+            if (!string.IsNullOrEmpty(sCountry))
             {
                 if (sb.Length != 0)
                 {
@@ -475,9 +473,8 @@ namespace ValneZa.Lib
             string sApp = "";
             try
             {
-                // Environment.CommandLine includes any arguments, so with arguments present the
-                // name comes from the last path segment of the whole line.
-                sApp = Environment.CommandLine;
+                // The path of the running executable, without the command line's arguments.
+                sApp = Environment.ProcessPath;
                 sApp = sApp.Replace("\"", "");
                 sApp = sApp.Trim();
                 // Without ".exe" in the command line, the suffix is appended so that
@@ -503,7 +500,7 @@ namespace ValneZa.Lib
         [Obsolete ("use System.Windows.Forms.Application.ProductVersion")]
         public static string AppVersion()
         {
-            string sApp = Environment.CommandLine;
+            string sApp = Environment.ProcessPath;
             sApp = sApp.Replace("\"", "");
             sApp = sApp.Trim();
             if (sApp.ToLower().IndexOf(".exe") == -1)
@@ -743,9 +740,8 @@ namespace ValneZa.Lib
             string sPath = "";
             try
             {
-                // A command line with arguments leads to a wrong directory or an exception, which
-                // returns "".
-                sPath = Environment.CommandLine.Replace("\"", "");
+                // The first command line argument is the running program, without its arguments.
+                sPath = Environment.GetCommandLineArgs()[0];
                 sPath = Path.GetDirectoryName(sPath);
             }
             catch
@@ -1163,13 +1159,18 @@ namespace ValneZa.Lib
 
                 foreach (ManagementObject queryObj in searcher.Get())
                 {
+                    // Adapters without a default gateway are skipped, as PrimaryAdapterInfo.Get
+                    // does, so virtual and disabled adapters are passed over.
+                    if (queryObj["DefaultIPGateway"] == null)
+                    {
+                        continue;
+                    }
                     foreach (PropertyData data in queryObj.Properties )
                     {
                         if (data.Name != null && data.Value != null)
                         {
-                            // Only the first adapter's value is kept for each property name, so
-                            // DHCPEnabled comes from the first adapter WMI returns; if no adapter
-                            // reports it, "" is returned.
+                            // Only the first such adapter's value is kept for each property name;
+                            // if no adapter reports it, "" is returned.
                             if (!nameValuePairs.ContainsKey(data.Name))
                             {
                                 nameValuePairs.Add(data.Name, data.Value.ToString());

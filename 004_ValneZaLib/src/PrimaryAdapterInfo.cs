@@ -135,8 +135,8 @@ namespace ValneZa.Lib
 
             try
             {
-                ManagementClass objMC = new ManagementClass("Win32_NetworkAdapterConfiguration");
-                ManagementObjectCollection objMOC = objMC.GetInstances();
+                using ManagementClass objMC = new ManagementClass("Win32_NetworkAdapterConfiguration");
+                using ManagementObjectCollection objMOC = objMC.GetInstances();
                 foreach (ManagementObject objMO in objMOC)
                 {
                     // Adapters without a default gateway are skipped, so loopback, virtual and
@@ -163,10 +163,9 @@ namespace ValneZa.Lib
 
                         if (objMO["DefaultIPGateway"] != null)
                         {
-                            // Each of these loops keeps only the last array element. With several
-                            // gateways, addresses or subnets, the last one reported wins, so with
-                            // IPv4 and IPv6 listed the stored address may be the IPv6 one.
-                            for (int n = 0; n < ((string[])objMO["DefaultIPGateway"]).GetUpperBound(0) + 1; n++)
+                            // Each of these loops runs from the end, so the first array element is
+                            // kept. The IPv4 gateway, address and subnet are listed before IPv6.
+                            for (int n = ((string[])objMO["DefaultIPGateway"]).GetUpperBound(0); n >= 0; n--)
                             {
                                 sGateway = ((string[])objMO["DefaultIPGateway"])[n];
                             }
@@ -174,7 +173,7 @@ namespace ValneZa.Lib
 
                         if (objMO["IPAddress"] != null)
                         {
-                            for (int n = 0; n < ((string[])objMO["IPAddress"]).GetUpperBound(0) + 1; n++)
+                            for (int n = ((string[])objMO["IPAddress"]).GetUpperBound(0); n >= 0; n--)
                             {
                                 sIPAddress = ((string[])objMO["IPAddress"])[n];
                             }
@@ -182,7 +181,7 @@ namespace ValneZa.Lib
 
                         if (objMO["IPSubnet"] != null)
                         {
-                            for (int n = 0; n < ((string[])objMO["IPSubnet"]).GetUpperBound(0) + 1; n++)
+                            for (int n = ((string[])objMO["IPSubnet"]).GetUpperBound(0); n >= 0; n--)
                             {
                                 sSubnet = ((string[])objMO["IPSubnet"])[n];
                             }
@@ -222,8 +221,8 @@ namespace ValneZa.Lib
         public static string[] GetIPAddresses(IPVersion ipv)
         {
             System.Collections.ArrayList arIPAddresses = new System.Collections.ArrayList();
-            ManagementClass objMC = new ManagementClass("Win32_NetworkAdapterConfiguration");
-            ManagementObjectCollection objMOC = objMC.GetInstances();
+            using ManagementClass objMC = new ManagementClass("Win32_NetworkAdapterConfiguration");
+            using ManagementObjectCollection objMOC = objMC.GetInstances();
             foreach (ManagementObject objMO in objMOC)
             {
                 if (objMO["IPAddress"] != null)

@@ -113,14 +113,13 @@ namespace ValneZa.Lib
 		}
 
 		/// <summary>
-		/// Parse failures are swallowed and leave the fields at 0. IsLegal then rejects the header,
-		/// because year 0 makes no valid date.
+		/// Parse failures are swallowed and mark the header Unknown, so IsLegal then rejects it.
 		/// </summary>
 		private void StripHeader(byte[] aTmp)
 		{
 			try
 			{
-				aRawHeader	= new byte[aTmp.Length];
+				aRawHeader	= new byte[nLength];
 				sRawHeader	= Encoding.ASCII.GetString(aTmp, 0, nLength);
 				Array.Copy(aTmp, aRawHeader, nLength);
 				switch (type)
@@ -147,6 +146,7 @@ namespace ValneZa.Lib
 			}
 			catch (Exception)
 			{
+				type	= Type.Unknown;
 			}
 		}
 

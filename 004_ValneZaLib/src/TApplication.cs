@@ -130,7 +130,7 @@ namespace ValneZa.Lib
         [DllImport("advapi32.dll", EntryPoint = "OpenSCManager")]
         private static extern IntPtr OpenSCManager(string lpMachineName, string lpDatabaseName, int dwDesiredAccess);
         [DllImport("advapi32.dll", EntryPoint = "QueryServiceConfig")]
-        private static extern bool QueryServiceConfig(IntPtr hService, int lpServiceConfig, int cbBufSize, IntPtr pcbBytesNeeded);
+        private static extern bool QueryServiceConfig(IntPtr hService, IntPtr lpServiceConfig, int cbBufSize, IntPtr pcbBytesNeeded);
         public enum SC_ACTION_TYPE
         {
             SC_ACTION_NONE = 0,
@@ -290,14 +290,17 @@ namespace ValneZa.Lib
 
                 ServiceController scService = new ServiceController();
                 scService.ServiceName = sService;
-                if (scService.Status == ServiceControllerStatus.StopPending ||
-                    scService.Status == ServiceControllerStatus.Stopped)
+                if (scService.Status == ServiceControllerStatus.Stopped)
                 {
                     return true;
                 }
 
                 TimeSpan ts = new TimeSpan(0, 5, 0); // 5 minutes
-                scService.Stop();
+                // A service already stopping is only waited for.
+                if (scService.Status != ServiceControllerStatus.StopPending)
+                {
+                    scService.Stop();
+                }
                 scService.WaitForStatus(ServiceControllerStatus.Stopped, ts);
                 if (scService.Status != ServiceControllerStatus.Stopped)
                 {
@@ -479,17 +482,18 @@ namespace ValneZa.Lib
                 sfa.lpRebootMsg = IntPtr.Zero;
                 sfa.lpCommand = IntPtr.Zero;
                 sfa.cActions = 3;
-                // The pointer is stored as a 32-bit int to match the struct layout, which holds
-                // only for a 32-bit process.
-                sfa.lpsaActions = iTmp.ToInt32();
+                sfa.lpsaActions = iTmp;
 
-                // The result is not checked, so true is returned even when the change is refused.
                 // The handles are not released if an exception is thrown before this point.
-                ChangeServiceConfig2(hService, SERVICE_CONFIG_FAILURE_ACTIONS, ref sfa);
+                bool bChanged = ChangeServiceConfig2(hService, SERVICE_CONFIG_FAILURE_ACTIONS, ref sfa);
                 Marshal.FreeHGlobal(iTmp);
                 UnlockServiceDatabase(db);
                 CloseServiceHandle(hService);
                 CloseServiceHandle(hSCManager);
+                if (!bChanged)
+                {
+                    return false;
+                }
             }
             catch (System.Exception ex)
             {
@@ -602,13 +606,12 @@ namespace ValneZa.Lib
 
             // The first call is meant to fail with a zero-size buffer and report the needed size
             // in bufferbytes.
-            QueryServiceConfig(hService, 0, 0, bufferbytes);
+            QueryServiceConfig(hService, IntPtr.Zero, 0, bufferbytes);
 
             IntPtr n = Marshal.AllocHGlobal(Marshal.ReadInt32(bufferbytes));
 
-            // Returning here leaks both buffers and both handles. The buffer address is passed as
-            // an int, which again assumes a 32-bit process.
-            if (!QueryServiceConfig(hService, n.ToInt32(), Marshal.ReadInt32(bufferbytes), bufferbytes))
+            // Returning here leaks both buffers and both handles.
+            if (!QueryServiceConfig(hService, n, Marshal.ReadInt32(bufferbytes), bufferbytes))
             {
                 return (SERVICE_START_TYPE)255;
             }
@@ -829,7 +832,7 @@ namespace ValneZa.Lib
             public IntPtr lpRebootMsg;
             public IntPtr lpCommand;
             public int cActions;
-            public int lpsaActions;
+            public IntPtr lpsaActions;
         }
     }
 }

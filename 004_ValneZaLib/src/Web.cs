@@ -54,8 +54,8 @@ namespace ValneZa.Lib
 					hwrRequest.Credentials= CredentialCache.DefaultCredentials;
 				}
 
-				HttpWebResponse resp= (HttpWebResponse)hwrRequest.GetResponse();
-				StreamReader readStream= new StreamReader(resp.GetResponseStream(), System.Text.Encoding.UTF8);
+				using HttpWebResponse resp= (HttpWebResponse)hwrRequest.GetResponse();
+				using StreamReader readStream= new StreamReader(resp.GetResponseStream(), System.Text.Encoding.UTF8);
 
 				int nChars= 16;
 				char[] comment= new char[nChars];
@@ -107,9 +107,9 @@ namespace ValneZa.Lib
 
 
 				string sName = urls[nOffset];
-				System.Net.Sockets.TcpClient previousClient = new System.Net.Sockets.TcpClient(sName,13);
-				Stream s = previousClient.GetStream();
-				StreamReader sr = new StreamReader(s);
+				using System.Net.Sockets.TcpClient previousClient = new System.Net.Sockets.TcpClient(sName,13);
+				using Stream s = previousClient.GetStream();
+				using StreamReader sr = new StreamReader(s);
 				string all = sr.ReadToEnd();
 				all = all.Trim(new char[]{' ','\r','\n'});
 				// The reply is parsed only when the "UTC(NIST)" marker sits at column 37;
@@ -126,7 +126,7 @@ namespace ValneZa.Lib
 					int yr = Int32.Parse(all.Substring (6,2));
 					// MJD 51544 is 2000-01-01, which decides the century of the two-digit year;
 					// for example "24" becomes 2024.
-					if(mjd > 51544)
+					if(mjd >= 51544)
 					{(yr) += 2000;}else{(yr) += 1900;}	// Keep Year between 2000 and 2099
 					int mo = Int32.Parse(all.Substring (9,2));
 					int da = Int32.Parse(all.Substring (12,2));
@@ -234,7 +234,7 @@ namespace ValneZa.Lib
 					{
 						if(sName.StartsWith(replaceStrings[i]))
 						{
-							sName = sName.Replace(replaceStrings[i], "");
+							sName = sName.Substring(replaceStrings[i].Length);
 							break;
 						}
 					}

@@ -20,6 +20,34 @@ namespace ValneZa.Tests
         }
 
         [Fact]
+        public void CryptKeepsEveryByteOfBlocksStringsAndFilesAndFailsATypeItLacks()
+        {
+            byte[] abBlock = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 };
+            Assert.True(Crypt.Cryptor(ComKey, NewcoVersion.Version1, NewcoApplication.Moh, abBlock, out byte[] abBlockCipher, 0, true, Crypt.CryptType.DesBlock));
+            Assert.True(Crypt.Cryptor(ComKey, NewcoVersion.Version1, NewcoApplication.Moh, abBlockCipher, out byte[] abBlockOut, 0, false, Crypt.CryptType.DesBlock));
+            Assert.Equal(abBlock, abBlockOut);
+            Assert.False(Crypt.Cryptor(ComKey, NewcoVersion.Version1, NewcoApplication.Moh, abBlock, out _, 0, true, Crypt.CryptType.TripleDes));
+
+            Assert.Equal("안녕하세요, café", Crypt.DecryptString(Crypt.EncryptString("안녕하세요, café")));
+
+            string sPlain = System.IO.Path.GetTempFileName(), sCipher = sPlain + ".enc", sOut = sPlain + ".dec";
+            byte[] abFile = System.Text.Encoding.UTF8.GetBytes("line 1\r\nline\t2\r\n안녕\n");
+            System.IO.File.WriteAllBytes(sPlain, abFile);
+            Assert.True(Crypt.FileCrypt(sPlain, sCipher, true));
+            Assert.True(Crypt.FileCrypt(sCipher, sOut, false));
+            Assert.Equal(abFile, System.IO.File.ReadAllBytes(sOut));
+            foreach (string s in new[] { sPlain, sCipher, sOut }) System.IO.File.Delete(s);
+        }
+
+        [Fact]
+        public void EventEntriesGoUnderTheProgramNameWhateverItsArguments()
+        {
+            System.Diagnostics.EventLog eventLog = new System.Diagnostics.EventLog();
+            Etc.WriteEntry(eventLog, "entry", System.Diagnostics.EventLogEntryType.Information);
+            Assert.Equal("testhost", eventLog.Source);
+        }
+
+        [Fact]
         public void CompressRoundTripsAPayloadOfSomeHundredKilobytes()
         {
             System.Random random = new System.Random(7);
