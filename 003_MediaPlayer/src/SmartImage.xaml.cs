@@ -69,7 +69,7 @@ namespace MediaPlayer
 
         /// <summary>
         /// A repeated call with the same name and subtype only makes the control visible and does
-        /// not reload. SubType 0 loads from the media folder; any other value loads a packed
+        /// not reload, unless Stop released the image. SubType 0 loads from the media folder; any other value loads a packed
         /// application resource.
         /// </summary>
         public void Start (string s, int nSubType = 0)
@@ -118,6 +118,8 @@ namespace MediaPlayer
                 if (!this.bSingleImage)
                 {
                     this.image.Source = null;
+                    // The next Start loads it again, even under the same name.
+                    this.sLastMedia = NoImagePlaceHolder;
                 }
             }
             catch (Exception ex)

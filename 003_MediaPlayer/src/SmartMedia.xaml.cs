@@ -53,6 +53,9 @@ namespace MediaPlayer
                     this.sLastMedia = s;
                 }
 
+                // A replay of the same source may not raise Opened, so the last run's end is
+                // cleared here.
+                this.bMediaEnded = false;
                 this.media.Volume = App.Volume;
                 this.media.Play ();
 
@@ -66,7 +69,7 @@ namespace MediaPlayer
         } // public void Start (string s)
 
         /// <summary>
-        /// Unhooking the events here means Ended keeps its last value until the next MediaOpened.
+        /// Unhooking the events here means Ended keeps its last value until the next Start.
         /// </summary>
         public void Stop ()
         {
@@ -89,8 +92,7 @@ namespace MediaPlayer
         } // public void Stop ()
 
         /// <summary>
-        /// Cleared on open, not on Start. A replay of the same source may not raise Opened, so
-        /// Ended can still read true from the last run.
+        /// Cleared on open and on Start.
         /// </summary>
         private void Media_MediaOpened (object sender, RoutedEventArgs e)
         {

@@ -68,7 +68,7 @@ namespace MediaPlayer
 			try
 			{
 				// Reloading happens only when the file name or subtype differs from what is shown,
-				// so repeated starts with the same media keep the current image.
+				// so repeated starts with the same media keep the current image until Stop releases it.
 				if ((s != sLastMedia) || (nSubType != nLastSubType))
 				{
 					// Once any image has been shown, a later change clears the single-image flag,
@@ -116,6 +116,8 @@ namespace MediaPlayer
 				if (!bSingleImage)
 				{
 					image.Source = null;
+					// The next Start loads it again, even under the same name.
+					sLastMedia = NoImagePlaceHolder;
 				}
 			}
 			catch (Exception ex)

@@ -205,6 +205,7 @@ public partial class SmartRSS : UserControl
     {
         try
         {
+            DateTime dtFeedLastUtc = dtFeedUtc;
             UpdateFeed();
             if (rows == null)
             {
@@ -212,8 +213,11 @@ public partial class SmartRSS : UserControl
             }
 
             // Wrapping past the last item marks the feed done and stops further items being drawn
-            // until Start resets the flag.
-            position++;
+            // until Start resets the flag. A renewed feed starts at its first item.
+            if (dtFeedUtc == dtFeedLastUtc)
+            {
+                position++;
+            }
             if (position >= rows.Length)
             {
                 Done = true;

@@ -90,9 +90,9 @@ public partial class CheckForUpdate : Window
             string uri = App.RootAPI + "/api/install/GetUpdateAvailable";
             uri += "?ProductNameType=" + ((int)ValneZa.API.Download.Type.DigitalSignage).ToString();
             uri += "&version=" + App.Version;
-            var httpClient = new HttpClient { DefaultRequestHeaders = { { "User-Agent", App.UserAgent } } };
+            using var httpClient = new HttpClient { DefaultRequestHeaders = { { "User-Agent", App.UserAgent } } };
 
-            HttpResponseMessage response = await httpClient.GetAsync(uri);
+            using HttpResponseMessage response = await httpClient.GetAsync(uri);
 
             string resultString = await response.Content.ReadAsStringAsync();
             bool bAvailable = false;
@@ -188,6 +188,13 @@ public partial class CheckForUpdate : Window
 			// Shows a full bar when the download completes, whether or not it succeeded.
 			progressBar1.Value = ProgressMax - 0;
 			progressBar1.Visibility = Visibility.Hidden;
+			// A failed download is logged and may be tried again; it opens no folder and is not counted.
+			if (e.Error != null)
+			{
+				App.Log(e.Error.ToString());
+				buttonDownload.IsEnabled = true;
+				return;
+			}
 			buttonOpenFolder.IsEnabled = true;
 
 			//-------------------------------

@@ -217,10 +217,10 @@ namespace MediaPlayer.Windows
                 // The key is appended without URL encoding.
                 url += "?insAgent=" + sInsAgent;
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", App.UserAgent);
 
-                var response = await client.GetAsync(url);
+                using var response = await client.GetAsync(url);
                 config = await response.Content.ReadAsStringAsync();
             }
             catch (Exception)

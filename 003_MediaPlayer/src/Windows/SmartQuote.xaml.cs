@@ -116,12 +116,14 @@ namespace MediaPlayer.Windows
             {
                 string url = "https://api.signage-service.example/api/media/QuoteOfTheDay";
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", App.UserAgent);
 
-                var response = await client.GetAsync(url);
+                using var response = await client.GetAsync(url);
+                // An error status is logged below and leaves the label as it was.
+                response.EnsureSuccessStatusCode();
                 var quote = await response.Content.ReadAsStringAsync();
-                // The raw response body, whatever its status code, becomes the label text.
+                // The response body becomes the label text.
                 SetLabel(quote);
                 SetFontSize();
             }

@@ -347,8 +347,9 @@ namespace MediaPlayer.Windows
 							string result = await response.Content.ReadAsStringAsync();
 						}
 				    }
-				    catch (System.Net.Http.HttpRequestException)
+				    catch (System.Net.Http.HttpRequestException ex)
 				    {
+				        App.Log(ex.ToString(), EventLogEntryType.Error);
 				    }
 				}
 			}

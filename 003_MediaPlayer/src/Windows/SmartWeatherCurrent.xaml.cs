@@ -311,9 +311,9 @@ namespace MediaPlayer.Windows
 				// holds off the next fetch for the full interval.
 				d.dtLastRequestUtc = DateTime.UtcNow;
 
-				HttpClient client = new HttpClient();
+				using HttpClient client = new HttpClient();
 				client.DefaultRequestHeaders.Add("User-Agent", App.UserAgent);
-				HttpResponseMessage response = await client.GetAsync(sUri);
+				using HttpResponseMessage response = await client.GetAsync(sUri);
 				string responseContent = await response.Content.ReadAsStringAsync();
 
 

@@ -142,6 +142,8 @@ namespace MediaPlayer.Windows
     private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e) 
     {
       Layout(true);
+      // The new boxes are filled from the forecast already held.
+      Refresh();
     }
 
     private void SetFontSize()
@@ -197,9 +199,9 @@ namespace MediaPlayer.Windows
         // waits a full interval before the next try.
         d.dtLastRequestUtc = DateTime.UtcNow;
 
-        HttpClient httpClient = new HttpClient();
+        using HttpClient httpClient = new HttpClient();
         httpClient.DefaultRequestHeaders.Add("User-Agent", App.UserAgent);
-        HttpResponseMessage response = await httpClient.GetAsync(sUrl);
+        using HttpResponseMessage response = await httpClient.GetAsync(sUrl);
         string sResponse = await response.Content.ReadAsStringAsync();
 
         if (sResponse != null && sResponse != "")
@@ -222,16 +224,17 @@ namespace MediaPlayer.Windows
             }
           }
           // SetLabel and SetAttribution run whenever the body is non-empty, even if it did not
-          // deserialize to a forecast.
-          SetLabel(d);
+          // deserialize to a forecast. Only the city shown now is drawn.
+          if (d.sGuid == sGuidCurrent) { SetLabel(d); }
           SetAttribution();
         }
       } 
       catch (System.Exception e) { App.Log(e.ToString(), System.Diagnostics.EventLogEntryType.Error); }
 
       // This runs after the first await, possibly on a pool thread. Until it runs, every Update
-      // returns before starting a request.
+      // returns before starting a request, so a city started meanwhile is requested now.
       threadUpdate = null;
+      if (d != null && d.sGuid != sGuidCurrent) { Refresh(); }
     }
 
     private void SetLabel(Data d)

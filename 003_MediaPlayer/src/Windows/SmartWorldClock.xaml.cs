@@ -116,8 +116,10 @@ namespace MediaPlayer.Windows
 
                     bWeather = track.bWeather;
                     sMedia = track.sMedia;
-                    // Reset so that the next tick fetches weather for the new list at once.
+                    // Reset so that the next tick fetches weather for the new list at once, and
+                    // the layout is rebuilt for it.
                     dtTemperatureUtc = DateTime.MinValue;
+                    nCurrentCityCount = -1;
                 }
                 background = track.background;
                 SetBackground();
@@ -197,8 +199,8 @@ namespace MediaPlayer.Windows
             {
                 if (cities == null) { return; }
                 // Rebuilding is skipped when the city count has not changed and the size has not
-                // changed. Start therefore rebuilds only after the city list changes length, while
-                // a resize always rebuilds.
+                // changed. Start rebuilds after it renews the city list, and a resize always
+                // rebuilds.
                 if (nCurrentCityCount == cities.Length && !bSizeChanged) { return; }
                 nCurrentCityCount = cities.Length;
 
@@ -371,7 +373,7 @@ namespace MediaPlayer.Windows
 
                     dExcessX = (canvas.ActualWidth - nMarginCx - dIconWidth - dForecastWidth - dTempWidth - nMarginCx) / 3;
                     dColIconLeft = nMarginCx;
-                    dColTempLeft = nMarginCx + dColIconLeft;
+                    dColTempLeft = dColIconLeft + dIconWidth + dExcessX + dForecastWidth + dExcessX;
 
                     for (int i = 0; i < MaxCityCount; i++)
                     {
@@ -542,9 +544,9 @@ namespace MediaPlayer.Windows
                 sUrl += "&cityguid=" + city.sGuid;
                 sUrl += "&language=" + "xx";
 
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("User-Agent", App.UserAgent);
-                var weatherCurrent = await httpClient.GetAsync(sUrl);
+                using var weatherCurrent = await httpClient.GetAsync(sUrl);
 
                 var httpResponseMessageContent = await weatherCurrent.Content.ReadAsStringAsync();
                 // An empty body or JSON that deserializes to null is ignored, and the previous
@@ -617,7 +619,7 @@ namespace MediaPlayer.Windows
                             // between sorts.
                             IComparer sortObj = new Sort();
                             Array.Sort(cities, sortObj);
-                            bTimezoneUpdated = true;
+                            bTimezoneUpdated = false;
                         }
                     }
                     catch (Exception ex)

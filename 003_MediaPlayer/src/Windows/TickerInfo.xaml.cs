@@ -33,8 +33,7 @@ namespace MediaPlayer.Windows
             // Timer
             timer.Interval = TimeSpan.FromMilliseconds(1000);
             timer.Tick += new EventHandler(Timer_Tick);
-            // The timer starts in the constructor and Start does not restart it, so after Stop the
-            // panel stays frozen until a new instance is made.
+            // The timer starts in the constructor, and Start starts it again after a Stop.
             timer.Start();
         }
 
@@ -45,6 +44,7 @@ namespace MediaPlayer.Windows
                 this.track = track;
                 dt = DateTime.Now;
                 Update();
+                timer.Start();
 
                 Visibility = Visibility.Visible;
             }

@@ -117,11 +117,11 @@ namespace MediaPlayer.Windows
 
       tsPing            = new TimeSpan(0, 0, 0, iSecs);
 
-      // Ping is synchronous on the UI thread; limiting it to once per interval keeps the tick from
-      // blocking every second.
+      // Ping waits for its reply, so it runs off the UI thread, once per interval; the light shows
+      // its result from the next step on.
       if (DateTime.UtcNow - dtPingUtc >= tsPing)
       {
-        bPing = Ping();
+        System.Threading.Tasks.Task.Run(() => bPing = Ping());
         dtPingUtc = DateTime.UtcNow;
       }
       Color cOn   = Color.FromArgb(255, 0, 255, 0);
@@ -193,7 +193,7 @@ namespace MediaPlayer.Windows
     {
       try
       {
-        Ping ping = new Ping();
+        using Ping ping = new Ping();
         PingReply reply = ping.Send("api.valneza.example");
         if (reply.Status == IPStatus.Success)
         {
