@@ -15,9 +15,8 @@ namespace ValneZa.FtpLib2
     {
         /// <summary>
         /// Lists one remote folder. Only the company ids accepted by UseNewCalls go to List2.
-        /// Entries are returned oldest first by LastWriteTime. Only a null key selects password
-        /// login here, so an empty key string takes the key path. If the connection fails, an empty
-        /// array is returned, never null.
+        /// Entries are returned oldest first by LastWriteTime. A null or empty key selects password
+        /// login. If the connection fails, an empty array is returned, never null.
         /// </summary>
         public static FtpDirList[] List(int nComId, int nPbuId, string sServer, string sUsername, string sPassword,
                                         string sPrivateSSHKey, string sPath)
@@ -30,7 +29,7 @@ namespace ValneZa.FtpLib2
 
             var sTmpRsa = (string) null;
             SftpClient oSFTP = null;
-            if (sPrivateSSHKey != null)
+            if (sPrivateSSHKey != null && sPrivateSSHKey != "")
             {
                 try
                 {
@@ -139,7 +138,7 @@ namespace ValneZa.FtpLib2
 
                 var sTmpRsa = (string) null;
                 SftpClient oSFTP = null;
-                if (sPrivateSSHKey != null)
+                if (sPrivateSSHKey != null && sPrivateSSHKey != "")
                 {
                     try
                     {
@@ -246,7 +245,7 @@ namespace ValneZa.FtpLib2
                 var arFiles = new ArrayList();
                 var sTmpRsa = (string) null;
                 SftpClient oSFTP = null;
-                if (sPrivateSSHKey != null)
+                if (sPrivateSSHKey != null && sPrivateSSHKey != "")
                 {
                     try
                     {
@@ -385,7 +384,7 @@ namespace ValneZa.FtpLib2
 
             var sTmpRsa = (string) null;
             SftpClient oSFTP = null;
-            // Null and empty key both select password login here, unlike List.
+            // Null and empty key both select password login here, as in List.
             if (sPrivateSSHKey != null && sPrivateSSHKey != "")
             {
                 try
@@ -602,7 +601,7 @@ namespace ValneZa.FtpLib2
                     string sFile = "";
                     try
                     {
-                        var fileDest = new FileStream(aFileGet[n].sLocalFilename, FileMode.Create);
+                        using var fileDest = new FileStream(aFileGet[n].sLocalFilename, FileMode.Create);
 
                         // The directory is trimmed and given a trailing "/" only if it lacks one.
                         // For example, "in" and "in/" both give "in/a.txt" for the file "a.txt". A
@@ -851,14 +850,14 @@ namespace ValneZa.FtpLib2
         {
             bool bRet = true;
 
-            SftpClient oSFTP = new SftpClient(sServer, sUsername, sPassword);
+            using SftpClient oSFTP = new SftpClient(sServer, sUsername, sPassword);
 
             try
             {
                 oSFTP.Connect();
                 // FileMode.Open requires the local file to exist. A missing file throws here and
                 // gives false.
-                var oFile = new FileStream(sLocalFile, FileMode.Open);
+                using var oFile = new FileStream(sLocalFile, FileMode.Open);
                 oSFTP.UploadFile(oFile, sRemoteFile, true);
 
                 oFile.Close();
@@ -1238,8 +1237,6 @@ namespace ValneZa.FtpLib2
 
             try
             {
-                // Disconnect runs only when the delete succeeds. A failed delete is logged and
-                // leaves the session to be released by the client later.
                 oSFTP.DeleteFile(sPath);
                 oSFTP.Disconnect();
             }
@@ -1249,6 +1246,11 @@ namespace ValneZa.FtpLib2
                     "SFTP::Delete - Error deleting " + sPath + " on " + sUsername + "@" + sServer + " - " +
                     ex, EventLogEntryType.Error, nComId, nPbuId);
                 bRet = false;
+            }
+            finally
+            {
+                // A failed delete releases the session too.
+                oSFTP.Dispose();
             }
 
             if (sTmpRsa != null)

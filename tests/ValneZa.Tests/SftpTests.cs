@@ -23,6 +23,20 @@ namespace ValneZa.Tests
             Directory.Delete(sLocal, true);
         }
 
+        private static void AssertClosed(string sLocalFile)
+        {
+            using (new FileStream(sLocalFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+        }
+
+        private static int SessionsOpen()
+        {
+            // Established connections from this machine to an SSH port (.NET's sockets are IPv6).
+            return File.ReadAllLines("/proc/net/tcp").Concat(File.ReadAllLines("/proc/net/tcp6"))
+                .Where(s => !s.TrimStart().StartsWith("sl"))
+                .Select(s => s.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                .Count(a => a[2].EndsWith(":0016") && a[3] == "01");
+        }
+
         private void Remote(string sName, string sText, int nDaysOld)
         {
             string sPath = Path.Combine(sHome, sName);
@@ -62,6 +76,7 @@ namespace ValneZa.Tests
             Assert.Equal(new[] { "old.moh", "new.moh" }, files.Select(f => f.FileName));
             Assert.Equal(3, files[0].FileSize);
             Assert.StartsWith("-rw", files[0].Flags);
+            Assert.Equal(list.Select(f => f.FileName), SFTP.List(0, 0, "127.0.0.1", User, SftpServer.Password, "", ".").Select(f => f.FileName));
         }
 
         [Fact]
@@ -77,6 +92,7 @@ namespace ValneZa.Tests
             Assert.Equal(3, files[0].nTransferred);
             Assert.Equal("bb", File.ReadAllText(Path.Combine(sLocal, "b.moh")));
             Assert.Contains(log, s => s.StartsWith("Error SFTP::Get - Error getting [missing.moh]"));
+            AssertClosed(Path.Combine(sLocal, "missing.moh"));
         }
 
         [Fact]
@@ -97,10 +113,15 @@ namespace ValneZa.Tests
             File.WriteAllText(sUpload, "up");
             Assert.True(SFTP.Put("127.0.0.1", User, SftpServer.Password, sUpload, "up.moh"));
             Assert.Equal("up", File.ReadAllText(Path.Combine(sHome, "up.moh")));
+            Assert.False(SFTP.Put("127.0.0.1", User, SftpServer.Password, sUpload, "nofolder/up.moh"));
+            AssertClosed(sUpload);
 
             FileDelete[] delete = new[] { new FileDelete { sRemoteFilename = "up.moh" } };
             Assert.True(SFTP.Delete(0, 0, "127.0.0.1", User, SftpServer.Password, null, "", ref delete));
             Assert.False(File.Exists(Path.Combine(sHome, "up.moh")));
+            int nSessions = SessionsOpen();
+            Assert.False(SFTP.Delete(0, 0, "127.0.0.1", User, SftpServer.Password, null, "up.moh"));
+            Assert.True(SessionsOpen() <= nSessions);
 
             Remote("old1.moh", "1", 10);
             Remote("old2.moh", "2", 9);
