@@ -56,6 +56,9 @@ namespace ValneZa.Configuration
                     catch (Exception ex)
                     {
                         Log(ex.ToString(), System.Diagnostics.EventLogEntryType.Error);
+                        // A file that fails to load is not open, so no Close follows: the mutex
+                        // is released here.
+                        mutex.ReleaseMutex();
                     }
                 }
             }
@@ -112,10 +115,10 @@ namespace ValneZa.Configuration
                     // The registry value PathExe under the current user's 64-bit view overrides
                     // the install folder. If the key or value is absent, the default under Program
                     // Files is used.
-                    Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64);
+                    using Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64);
                     if (baseKey != null)
                     {
-                        Microsoft.Win32.RegistryKey subKeyPla = baseKey.OpenSubKey(subkey);
+                        using Microsoft.Win32.RegistryKey subKeyPla = baseKey.OpenSubKey(subkey);
                         if (subKeyPla != null)
                         {
                             // GetValue returns the Program Files default when the value is
@@ -146,10 +149,10 @@ namespace ValneZa.Configuration
 
                     // The data folder follows the same rule, with PathData overriding the folder
                     // under the common application data folder.
-                    Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64);
+                    using Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry64);
                     if (baseKey != null)
                     {
-                        Microsoft.Win32.RegistryKey subKeyPla = baseKey.OpenSubKey(subkey);
+                        using Microsoft.Win32.RegistryKey subKeyPla = baseKey.OpenSubKey(subkey);
                         if (subKeyPla != null)
                         {
                             string sPathData = subKeyPla.GetValue("PathData", sCommonApplicationData).ToString();

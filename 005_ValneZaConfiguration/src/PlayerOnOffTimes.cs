@@ -68,10 +68,10 @@ namespace ValneZa.Configuration {
 					return true;
 				}
 
-				// DateTime.Now is read more than once, so a call right at a slot or midnight
-				// boundary can mix two instants.
-				int nInterval = (DateTime.Now.Hour * 2) + ((DateTime.Now.Minute >= 30) ? 1 : 0);
-				switch(DateTime.Now.DayOfWeek) {
+				// DateTime.Now is read once, so the slot and the day come from the same instant.
+				DateTime dtNow = DateTime.Now;
+				int nInterval = (dtNow.Hour * 2) + ((dtNow.Minute >= 30) ? 1 : 0);
+				switch(dtNow.DayOfWeek) {
 					case DayOfWeek.Sunday:
 						return this.sun[nInterval];
 					case DayOfWeek.Monday:

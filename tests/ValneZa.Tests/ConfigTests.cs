@@ -43,6 +43,21 @@ namespace ValneZa.Tests
             Assert.True(cfg.Open());
             Assert.Equal(dt, cfg.Heartbeat);
             cfg.Close();
+
+            // A file that fails to load leaves the next reader, on another thread, free to open it.
+            File.WriteAllText("valneza.config", "<configuration>");
+            Assert.False(cfg.Open());
+            File.WriteAllText("valneza.config", ConfigXml);
+            bool bOpened = false;
+            System.Threading.Thread reader = new System.Threading.Thread(() =>
+            {
+                Config other = new Config(null);
+                bOpened = other.Open();
+                if (bOpened) other.Close();
+            });
+            reader.Start();
+            reader.Join();
+            Assert.True(bOpened);
         }
 
         [Fact]
