@@ -95,10 +95,11 @@ namespace ValneZa.API
           versionSync = "";
         if (versionUdownload == null)
           versionUdownload = "";
-        // buildVersionWatchdog is not in this list, so it can stay null after a call; add new
-        // string fields here too.
+        // New string fields are added here too.
         if (versionWsclient == null)
           versionWsclient = "";
+        if (buildVersionWatchdog == null)
+          buildVersionWatchdog = "";
       }
       catch (Exception)
       { }
