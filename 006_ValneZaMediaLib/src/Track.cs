@@ -424,7 +424,8 @@ namespace ValneZa.MediaLib
 			if(!File.Exists(sInputFile))
 				return;
 			// Read in the encrypted file
-			FileStream fs = new FileStream(sInputFile, FileMode.Open, FileAccess.Read);
+			// Both files are closed even when decrypting or writing throws.
+			using FileStream fs = new FileStream(sInputFile, FileMode.Open, FileAccess.Read);
 			if(fs!=null)
 			{
 				BinaryReader br = new BinaryReader(fs);
@@ -437,7 +438,7 @@ namespace ValneZa.MediaLib
 						crypter.ComSerial = sComSerial; // Prime the decrypter with the serial number
 						crypter.Decrypt(sComKey, inBuf, ref outBuf, false);
 						// Write out the decrypted file
-						FileStream fo = new FileStream(sOutputFile, FileMode.CreateNew, FileAccess.Write);
+						using FileStream fo = new FileStream(sOutputFile, FileMode.CreateNew, FileAccess.Write);
 						if(fo!=null)
 						{
 							BinaryWriter bo = new BinaryWriter(fo);
@@ -449,7 +450,6 @@ namespace ValneZa.MediaLib
 							}
 							fo.Close();
 							fo.Dispose();
-							fo = null;
 						}
 					}
 					br.Close();
@@ -457,7 +457,6 @@ namespace ValneZa.MediaLib
 				}
 				fs.Close();
 				fs.Dispose();
-				fs = null;
 			}
 			outBuf = null;
 		}
