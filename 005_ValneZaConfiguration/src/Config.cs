@@ -87,18 +87,20 @@ namespace ValneZa.Configuration
         } //Close
 
         //*****************************************************************************
-        public void Save()
+        public bool Save()
         {
             try
             {
                 // Save always writes to the primary path, even after Open(true) loaded the backup.
                 // It does not take the mutex itself and relies on the caller holding it.
                 doc.Save(Config.FullPathToConfigFile);
+                return true;
             }
             catch (Exception ex)
             {
                 Log(ex.ToString(), System.Diagnostics.EventLogEntryType.Error);
             }
+            return false;
         } //Save
 
         //*****************************************************************************

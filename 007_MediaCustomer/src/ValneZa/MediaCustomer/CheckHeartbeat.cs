@@ -87,7 +87,7 @@ namespace ValneZa.MediaCustomer
                 hb.uptime = (int)ts.TotalSeconds;
 
                 NameValueCollection outgoingQueryString = new NameValueCollection();
-                WebClient webClient = new WebClient();
+                using WebClient webClient = new WebClient();
                 // The response body is not inspected; only a thrown exception marks the heartbeat
                 // as failed.
                 string json = webClient.UploadString(sUrl, "POST", JsonConvert.SerializeObject(hb));

@@ -89,7 +89,13 @@ namespace ValneZa.MediaCustomer
                     return;
                 }
 
-                CopyPlayerConfigToValneZaConfig(sNewPlayerConfig);
+                // A config that could not be written is not taken as applied, so the next pass
+                // writes it again.
+                if (!CopyPlayerConfigToValneZaConfig(sNewPlayerConfig))
+                {
+                    parent.SetPlayerStatus(Worker.EventType.MediaPlayerEventPlayerUpdateError, 0, 0, 0);
+                    return;
+                }
 
                 sPlayerConfig = sTemp;
 
@@ -152,6 +158,13 @@ namespace ValneZa.MediaCustomer
                         }
 
                         string sFilename = Path.Combine(Configuration.Config.FullPathMedia, pf.sFile);
+                        // A missing encrypted copy is downloaded again, and the other files are
+                        // still checked.
+                        if (!File.Exists(sFilename))
+                        {
+                            pf.bDownloaded = false;
+                            continue;
+                        }
                         long nSize = new FileInfo(sFilename).Length;
                         DateTime dt = File.GetCreationTime(sFilename);
                         DateTime dtUtc = File.GetCreationTimeUtc(sFilename);
@@ -175,8 +188,9 @@ namespace ValneZa.MediaCustomer
             }
         }
 
-        private void CopyPlayerConfigToValneZaConfig(string sPlayerConfig)
+        private bool CopyPlayerConfigToValneZaConfig(string sPlayerConfig)
         {
+            bool bSaved = false;
             try
             {
                 Configuration.Config plaConfig = new Configuration.Config(parent.Log);
@@ -189,7 +203,7 @@ namespace ValneZa.MediaCustomer
                         sPlayerConfig = sPlayerConfig.Replace("<PlaN>", "");
                         sPlayerConfig = sPlayerConfig.Replace("</PlaN>", "");
                         plaConfig.ReplacePla1(sPlayerConfig);
-                        plaConfig.Save();
+                        bSaved = plaConfig.Save();
                     }
                     catch (Exception ex)
                     {
@@ -202,6 +216,7 @@ namespace ValneZa.MediaCustomer
             {
                 parent.Log(ex.ToString(), EventLogEntryType.Error);
             }
+            return bSaved;
         }
 
         /// <summary>
@@ -534,15 +549,16 @@ namespace ValneZa.MediaCustomer
                             pla.playerMediaData = listPlayerMediaData.ToArray();    
 
                             NameValueCollection outgoingQueryString = new NameValueCollection();
-                            WebClient webClient = new WebClient();
+                            using WebClient webClient = new WebClient();
                             string json = webClient.UploadString(sUrl, "POST", JsonConvert.SerializeObject(pla));
 
                             parent.Log(json, EventLogEntryType.Information);
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    parent.Log(ex.ToString(), EventLogEntryType.Error);
                 }
             }
             catch (Exception ex)

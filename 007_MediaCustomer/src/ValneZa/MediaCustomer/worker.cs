@@ -223,7 +223,7 @@ namespace ValneZa.MediaCustomer
                     apiLog.sComSerial     = sComSerial;
                     apiLog.sPlaSerial     = sPlaSerial;
                     //
-                    var wc = new WebClient();
+                    using var wc = new WebClient();
                     string HtmlResult = wc.UploadString(uri, "POST", JsonConvert.SerializeObject(apiLog));
                 }
                 catch (Exception)
@@ -307,7 +307,7 @@ namespace ValneZa.MediaCustomer
                 // This is local time, not UTC, unlike the other timestamps kept by this class.
                 apiPlayerStatus.localDateTime  = DateTime.Now;
                 //
-                var wc = new WebClient();
+                using var wc = new WebClient();
                 string HtmlResult = wc.UploadString(uri, "POST", JsonConvert.SerializeObject(apiPlayerStatus));
             }
             catch (Exception ex)
@@ -367,8 +367,8 @@ namespace ValneZa.MediaCustomer
             try
             {
                 string                  uri                    = sHost + "/api/update/GetUtcTime";
-                System.Net.Http.HttpClient client               = new System.Net.Http.HttpClient();
-                System.Net.Http.HttpResponseMessage response    = await client.GetAsync(uri);
+                using System.Net.Http.HttpClient client         = new System.Net.Http.HttpClient();
+                using System.Net.Http.HttpResponseMessage response = await client.GetAsync(uri);
                 //
                 sGetUtcTime                                     = await response.Content.ReadAsStringAsync();
             }
