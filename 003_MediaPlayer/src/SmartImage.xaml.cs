@@ -69,8 +69,8 @@ namespace MediaPlayer
 
         /// <summary>
         /// A repeated call with the same name and subtype only makes the control visible and does
-        /// not reload, unless Stop released the image. SubType 0 loads from the media folder; any other value loads a packed
-        /// application resource.
+        /// not reload, unless Stop released the image. SubType 0 loads from the media folder; any
+        /// other value loads a packed application resource.
         /// </summary>
         public void Start (string s, int nSubType = 0)
         {

@@ -68,7 +68,8 @@ namespace MediaPlayer
 			try
 			{
 				// Reloading happens only when the file name or subtype differs from what is shown,
-				// so repeated starts with the same media keep the current image until Stop releases it.
+				// so repeated starts with the same media keep the current image until Stop releases
+				// it.
 				if ((s != sLastMedia) || (nSubType != nLastSubType))
 				{
 					// Once any image has been shown, a later change clears the single-image flag,
